@@ -1,0 +1,225 @@
+using Infinity.Shared.C.Globals;
+using Infinity.Shared.Entity;
+using Infinity.Manager;
+using Shared.Library;
+using System;
+using System.Data;
+using System.Web;
+using System.Web.UI;
+using DaldeVan.Classes;
+using DaldeVan;
+using Newtonsoft.Json;
+using System.Xml.Serialization;
+using System.Xml.Linq;
+
+namespace DaldeVan.Functions
+{
+    /// <summary>
+    /// Posts inventory issues and transfers for tablets. A resent request from the tablet that
+    /// posted last is answered from a short-lived cache instead of being posted again.
+    /// </summary>
+    public class Functions
+    {
+
+        #region Issue
+
+        /// <summary>
+        /// The JSON becomes XML under a NewDataSet root, so {"a":1} becomes
+        /// &lt;NewDataSet&gt;&lt;a&gt;1&lt;/a&gt;&lt;/NewDataSet&gt;. It is passed to the stored
+        /// procedure as text.
+        /// </summary>
+        public static CResult getIssue(String json, CGlobalsERP cglobals)
+        {
+            UltimateService ultimateService = new UltimateService();
+
+            System.Xml.Linq.XNode node = JsonConvert.DeserializeXNode(json, "NewDataSet");
+            String value = node.ToString();
+
+            CResult response = ultimateService.ExecuteStoredProc(cglobals, "uspws_GET_Issue_Service", "IN", value, "");
+
+            return response;
+        }
+
+        public static CResult saveIssue(CInIssue inIssueEntity, CInIssueItems inIssueItemsEntity, INIssueInfo iNIssueInfo, string pTabletNo)
+        {
+            CResult response = null;
+            // mTabletNo is static, so it holds the last tablet to post an issue across all
+            // requests.
+            if (UltimateService.mTabletNo != pTabletNo)
+            {
+
+                response = SystemManage.Execute("Infinity.Shared.S.Txns", "CMainTxn", "DoTxn_IN_004", inIssueEntity, inIssueItemsEntity);
+
+                if (response.retType != 0)
+                {
+                    DataSet ds = new DataSet();
+
+                    ds = response.retData as DataSet;
+
+                    if (ds.Tables.Count > 1 && ds.Tables[1].Rows.Count > 0)
+                    {
+                        foreach (INIssueItem iNIssueItem in iNIssueInfo.IssueItem)
+                        {
+                            // A null CostLicenseNo concatenates to '', so it matches rows where
+                            // CostLicenseNo is null or empty.
+                            DataRow[] rows = ds.Tables[1].Select("InvtID ='" + iNIssueItem.InvtID + "' AND ISNULL(CostLicenseNo, '') = '" + iNIssueItem.CostLicenseNo + "'");
+                            if (rows.Length > 0)
+                                iNIssueItem.ResultDescr = rows[0]["ResultDescr"].ToString();
+                        }
+                    }
+                    response.retData = iNIssueInfo;
+                    saveCashIssueResult(inIssueEntity.TabletNo, "Issue", response);
+                    // This is set only after caching, so a repeat from this tablet finds the
+                    // cached entry.
+                    UltimateService.mTabletNo = pTabletNo;
+
+
+                }
+                else
+                {
+                    DataSet ds = response.retData as DataSet;
+                    if (ds.Tables.Count > 0)
+                        iNIssueInfo.Issue.IssueNo = ds.Tables[0].Rows[0]["IssueNo"].ToString();
+                    response.retData = iNIssueInfo;
+                    saveCashIssueResult(inIssueEntity.TabletNo, "Issue", response);
+                    UltimateService.mTabletNo = pTabletNo;
+                }
+            }
+            else
+            {
+                // The key is TabletNo plus "Issue". The response stays null when nothing is
+                // cached.
+                getIssueResponse(inIssueEntity.TabletNo, "Issue", out response);
+            }
+            return response;
+        }
+
+        /// <summary>
+        /// The key is tabletNo + txnType, so "T7" plus "Tran" gives "T7Tran". Cache.Add keeps any
+        /// existing entry under that key rather than replacing it. The 30 seconds are sliding and
+        /// reset on each read.
+        /// </summary>
+        private static void saveCashIssueResult(String tabletNo, String txnType, Object response)
+        {
+            System.Web.HttpRuntime.Cache.Add(tabletNo + txnType
+                , response
+                , null
+                , System.Web.Caching.Cache.NoAbsoluteExpiration
+                , TimeSpan.FromSeconds(30)
+                , System.Web.Caching.CacheItemPriority.NotRemovable
+                , delegate (string key, object value, System.Web.Caching.CacheItemRemovedReason reason)
+                {
+                    // Removal sets retType to 1 on the cached object, which any holder of that
+                    // object will also see.
+                    if (value != null)
+                        ((CResult)value).retType = 1;
+                }
+            );
+
+
+        }
+
+        /// <summary>
+        /// Returns false when nothing is cached or the lookup throws.
+        /// </summary>
+        public static bool getIssueResponse(String tabletNo, String txnType, out CResult result)
+        {
+            try
+            {
+                result = System.Web.HttpRuntime.Cache[tabletNo + txnType] as CResult;
+                return result != null;
+            }
+            catch (Exception)
+            {
+                result = null;
+                return false;
+            }
+        }
+
+        #endregion
+
+
+        #region Transfer
+
+        public static CResult getTransfer(String json, CGlobalsERP cglobals)
+        {
+
+            UltimateService ultimateService = new UltimateService();
+
+            XDocument document = JsonConvert.DeserializeXNode(json, "NewDataSet");
+            // Any Permission element the client sent is dropped and rebuilt, so UserID always
+            // comes from the logged-in user.
+            document.Root.Descendants("Permission").Remove();
+            document.Root.Add(new XElement("Permission",
+                new XElement("ScreenID", "{0}"),
+                new XElement("UserID", cglobals.LoggedSysuser.UserID),
+                new XElement("CpnyID", "{2}")));
+            String value = document.ToString();
+
+            CResult response = ultimateService.ExecuteStoredProcService(cglobals, "uspws_GET_TransferData_Service", "IN", value, "");
+
+            return response;
+        }
+
+        public static CResult saveTransfer(CInTransfer pInTransfer, CInTransferItems pInTransferItems, TransferInfo tranInfo, string pTabletNo)
+        {
+            CResult response = null;
+
+            // A separate static field is used, so transfers and issues from one tablet do not
+            // block each other.
+            if (UltimateService.mTabletNoTransfer != pTabletNo)
+            {
+                response = SystemManage.Execute("Infinity.Shared.S.Txns", "CMainTxn", "DoTxn_IN_002", pInTransfer, pInTransferItems);
+
+
+                if (response.retType != 0)
+                {
+                    DataSet ds = response.retData as DataSet;
+
+
+                    foreach (TransferItem tt in tranInfo.TransferDetail)
+                    {
+                        // Items are matched on InvtID and ItemNo. Items with no matching row keep
+                        // their values.
+                        DataRow[] rows = ds.Tables[1].Select("InvtID='" + tt.InvtID + "' AND ItemNo = '" + tt.ItemNo.ToString() + "'");
+                        if (rows.Length > 0)
+                        {
+                            tt.TransferItemID = rows[0]["TransferItemID"].ToString();
+                            tt.ResultDescr = rows[0]["ResultDescr"].ToString();
+                        }
+                    }
+
+
+                    response.retData = tranInfo;
+                    saveCashIssueResult(pInTransfer.TabletNo, "Tran", response);
+                    UltimateService.mTabletNoTransfer = pTabletNo;
+
+                }
+                else
+                {
+                    DataSet ds = response.retData as DataSet;
+
+                    foreach (TransferItem tt in tranInfo.TransferDetail)
+                    {
+                        tt.ResultDescr = "";
+                    }
+
+                    if (ds.Tables.Count > 0)
+                        tranInfo.TransferHeader[0].TransferNo = ds.Tables[0].Rows[0]["TransferNo"].ToString();
+                    // The transfer number is also returned in retDesc.
+                    response.retDesc = ds.Tables[0].Rows[0]["TransferNo"].ToString();
+                    response.retData = tranInfo;
+                    saveCashIssueResult(pInTransfer.TabletNo, "Tran", response);
+                    UltimateService.mTabletNoTransfer = pTabletNo;
+                }
+            }
+            else
+            {
+                getIssueResponse(pInTransfer.TabletNo, "Tran", out response);
+            }
+            return response;
+        }
+
+        #endregion
+    }
+}
