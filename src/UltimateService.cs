@@ -4,8 +4,6 @@ using Infinity.SM.Entity;
 using Infinity.Shared.C.Globals;
 using Infinity.Shared.C.Security;
 using Infinity.Shared.Entity;
-using SM.Entity.BusinessObject;
-using Shared.Entity;
 using Shared.Library;
 using System;
 using System.Collections.Generic;
@@ -515,8 +513,8 @@ namespace DaldeVan
         {
             try
             {
-                Infinity.Shared.Entity.Database.CheckConnection();
-                DataSet ds = Infinity.Shared.Entity.Database.QueryText("SELECT SalesNo, TerminalID, TotalDueAmount, CpnyID FROM InfinityPOS..psSalesHold WHERE HoldDescr = '" + SqlText(qr) + "'\r\n                SELECT A.SalesNo, ItemDueAmount, C.Descr, A.Qty, A.InvtID FROM InfinityPOS..psSalesItemHold A WITH(NOLOCK)\r\n                INNER JOIN InfinityPOS..psSalesHold B WITH(NOLOCK) ON A.SalesNo = B.SalesNo\r\n                INNER JOIN InfinitySystem..inInventory C WITH(NOLOCK) ON A.InvtID = C.InvtID\r\n                WHERE A.Qty > 0 AND(StageSendQty = 1 OR StageSendQty = 2) AND HoldDescr = '" + SqlText(qr) + "'");
+                Database.CheckConnection();
+                DataSet ds = Database.QueryText("SELECT SalesNo, TerminalID, TotalDueAmount, CpnyID FROM InfinityPOS..psSalesHold WHERE HoldDescr = '" + SqlText(qr) + "'\r\n                SELECT A.SalesNo, ItemDueAmount, C.Descr, A.Qty, A.InvtID FROM InfinityPOS..psSalesItemHold A WITH(NOLOCK)\r\n                INNER JOIN InfinityPOS..psSalesHold B WITH(NOLOCK) ON A.SalesNo = B.SalesNo\r\n                INNER JOIN InfinitySystem..inInventory C WITH(NOLOCK) ON A.InvtID = C.InvtID\r\n                WHERE A.Qty > 0 AND(StageSendQty = 1 OR StageSendQty = 2) AND HoldDescr = '" + SqlText(qr) + "'");
 
                 CResult tRes = new CResult();
                 tRes.retData = ds;
@@ -573,8 +571,8 @@ namespace DaldeVan
         {
             try
             {
-                Infinity.Shared.Entity.Database.CheckConnection();
-                DataSet ds = Infinity.Shared.Entity.Database.QueryText("INSERT INTO InfinityPOS..psSalesMCHATResponse(TxnData) VALUES(N'" + SqlText(txndata) + "')");
+                Database.CheckConnection();
+                DataSet ds = Database.QueryText("INSERT INTO InfinityPOS..psSalesMCHATResponse(TxnData) VALUES(N'" + SqlText(txndata) + "')");
 
                 CResult tRes = new CResult();
                 tRes.retType = (int)ErrorCodes.SUCCESS;

@@ -1,4 +1,3 @@
-using Shared.Entity.SearchCondition;
 using System;
 using System.Collections.Generic;
 using System.Web;
