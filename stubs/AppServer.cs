@@ -4,6 +4,7 @@
 // the public static methods of the classes below by name: the queries and procedures of MobileServer
 // and the transactions of CMainTxn. An unknown name answers a non-success CResult.
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Reflection;
@@ -61,6 +62,11 @@ namespace Infinity.Shared.S
         }
 
         #region Helpers
+        public static string NextNo(string prefix)
+        {
+            return prefix + (++mSeq).ToString("D6");
+        }
+
         public static CResult Ok(params DataTable[] tables)
         {
             DataSet ds = new DataSet();
@@ -80,7 +86,7 @@ namespace Infinity.Shared.S
 
         public static DataRow Find(string table, string column, string value)
         {
-            return Where(table, r => r[column].ToString() == value).Rows.Cast<DataRow>().FirstOrDefault();
+            return Table(table).Rows.Cast<DataRow>().FirstOrDefault(r => r[column].ToString() == value);
         }
 
         /// <summary>A copy of the table's rows that pass the test.</summary>
@@ -100,6 +106,46 @@ namespace Infinity.Shared.S
                 .Where(e => !e.HasElements && e.Value != "" && t.Columns.Contains(e.Name.LocalName) && !e.Ancestors("Permission").Any())
                 .ToList();
             return Where(table, r => leaves.All(e => r[e.Name.LocalName].ToString() == e.Value));
+        }
+
+        /// <summary>The rows of a table whose key column holds the key of one of the parents.</summary>
+        public static DataTable Children(DataTable parents, string table, string key)
+        {
+            var keys = new HashSet<string>(parents.Rows.Cast<DataRow>().Select(p => p[key].ToString()));
+            return Where(table, r => keys.Contains(r[key].ToString()));
+        }
+
+        /// <summary>Sets a row's columns from the element's leaves, adding the columns it lacks; an update skips empty leaves.</summary>
+        public static DataRow Put(DataTable t, XElement e, DataRow r = null)
+        {
+            bool isNew = r == null;
+            if (isNew) r = t.NewRow();
+            foreach (XElement leaf in e.Elements().Where(x => !x.HasElements))
+            {
+                string name = leaf.Name.LocalName;
+                if (!t.Columns.Contains(name)) t.Columns.Add(name);
+                if (isNew || leaf.Value != "") r[name] = leaf.Value;
+            }
+            if (isNew) t.Rows.Add(r);
+            return r;
+        }
+
+        /// <summary>Stores each head element under a new number, and the item elements that share its link value (all when link is null) under the same number.</summary>
+        public static CResult StoreDocs(XDocument doc, string head, string item, string noField, string itemNoField, string link, string prefix)
+        {
+            var stored = new List<DataRow>();
+            foreach (XElement h in doc.Root.Elements(head))
+            {
+                string no = NextNo(prefix);
+                h.SetElementValue(noField, no);
+                stored.Add(Put(Table(head), h));
+                foreach (XElement i in doc.Root.Elements(item).Where(i => link == null || (string)i.Element(link) == (string)h.Element(link)))
+                {
+                    i.SetElementValue(itemNoField, no);
+                    Put(Table(item), i);
+                }
+            }
+            return Ok(Where(head, stored.Contains));
         }
         #endregion
     }
@@ -128,5 +174,55 @@ namespace Infinity.Shared.S.Txn
         {
             return ExecuteStoredProcedure(procName, xml, moduleId);
         }
+
+        #region Procedures
+        public static CResult uspws_MOD_lgRequestReturn_Service(XDocument doc)
+        {
+            return StoreDocs(doc, "lgRequestReturn", "lgRequestReturnItem", "RENo", "ReNo", "TabletRENo", "RE");
+        }
+
+        public static CResult uspws_MOD_lgRequestReturnCrate_Service(XDocument doc)
+        {
+            return StoreDocs(doc, "lgReturnCrate", "lgReturnCrateItem", "ReturnNo", "ReturnNo", "TabletReturnNo", "RC");
+        }
+
+        public static CResult uspin_GET_inTransferOrder(XDocument doc)
+        {
+            DataTable orders = Select("inTransferOrder", doc);
+            return Ok(orders, Children(orders, "inTransferOrderItem", "TransferOrderNo"));
+        }
+
+        public static CResult uspws_CHECK_DIssue_Service(XDocument doc)
+        {
+            string sourceTxnNo = (string)doc.Root.Element("Issue").Element("IssueNo");
+            return Ok(Where("Issue", r => r["SourceTxnNo"].ToString() == sourceTxnNo));
+        }
+
+        public static CResult uspws_INSERT_DIssue_Service(XDocument doc)
+        {
+            return StoreDocs(doc, "Issue", "IssueItem", "IssueNo", "IssueNo", null, "IS");
+        }
+
+        public static CResult uspws_GET_soSalesPrice_Service(XDocument doc)
+        {
+            string custID = (string)doc.Root.Descendants("CustID").First(), invtID = (string)doc.Root.Descendants("InvtID").First();
+            DataRow cust = Find("arCustomer", "CustID", custID);
+            if (cust == null) return Fail("Харилцагч олдсонгүй: " + custID);
+            return Ok(Where("soSalesPrice", r => r["PriceTypeNo"].ToString() == cust["PriceTypeNo"].ToString() && r["InvtID"].ToString() == invtID));
+        }
+
+        public static CResult uspws_GET_arCustomer_Service(XDocument doc)
+        {
+            return Ok(Select("arCustomer", doc));
+        }
+
+        public static CResult uspws_MODIFY_Customer_Service(XDocument doc)
+        {
+            var stored = new List<DataRow>();
+            foreach (XElement c in doc.Root.Elements("custinfo"))
+                stored.Add(Put(Table("arCustomer"), c, Find("arCustomer", "CustID", (string)c.Element("CustID"))));
+            return Ok(Where("arCustomer", stored.Contains));
+        }
+        #endregion
     }
 }
