@@ -6,6 +6,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Xml.Linq;
@@ -62,6 +63,12 @@ namespace Infinity.Shared.S
         }
 
         #region Helpers
+        public static decimal Dec(object value)
+        {
+            decimal d;
+            return decimal.TryParse(CShared.ToStr(value), NumberStyles.Any, CultureInfo.InvariantCulture, out d) ? d : 0;
+        }
+
         public static string NextNo(string prefix)
         {
             return prefix + (++mSeq).ToString("D6");
@@ -147,6 +154,97 @@ namespace Infinity.Shared.S
             }
             return Ok(Where(head, stored.Contains));
         }
+
+        public static CResult uspis_GET_InventoryAPI(XDocument doc)
+        {
+            var pairs = doc.Root.Elements("BusinessObject").Select(b => new { Field = (string)b.Element("FieldName"), Value = (string)b.Element("Value") }).ToList();
+            foreach (var p in pairs)
+                if (!Table("inInventory").Columns.Contains(p.Field)) return Fail("Талбар олдсонгүй: " + p.Field);
+            return Ok(Where("inInventory", r => pairs.All(p => r[p.Field].ToString() == p.Value)));
+        }
+
+        private static readonly Dictionary<string, string> InventoryColumns = new Dictionary<string, string>
+        {
+            { "PSPrice", "StandardPrice" }, { "SOPrice", "UnitPrice" }, { "SalesUnitID", "BaseUnitID" }, { "NoatRegister", "RegNo" }
+        };
+
+        public static CResult uspin_UPDATE_inInventory_NEW_Service(XDocument doc)
+        {
+            DataTable answer = new DataTable("inInventory");
+            answer.Columns.AddRange(new[] { new DataColumn("BarCode"), new DataColumn("InvtID"), new DataColumn("ResultDescr") });
+            foreach (XElement e in doc.Root.Elements("inInventory"))
+            {
+                string barCode = (string)e.Element("BarCode");
+                if (string.IsNullOrEmpty(barCode)) continue;
+                foreach (var c in InventoryColumns)
+                    if (e.Element(c.Key) != null) e.Element(c.Key).Name = c.Value;
+                e.Elements("ResultDescr").Remove();
+                DataRow item = Find("inInventory", "BarCode", barCode);
+                e.SetElementValue("InvtID", item == null ? NextNo("IN") : item["InvtID"]);
+                if (item == null) e.SetElementValue("SiteID", (string)e.Element("PrimarySiteID"));
+                item = Put(Table("inInventory"), e, item);
+                answer.Rows.Add(barCode, item["InvtID"], "");
+            }
+            return Ok(answer);
+        }
+
+        public static CResult uspps_UPDATE_psSalesPrice(XDocument doc)
+        {
+            XElement price = doc.Root.Element("psSalesPrice"), version = doc.Root.Element("psPriceVersion");
+            string invtID = (string)price.Element("InvtID");
+            DataRow item = Find("inInventory", "InvtID", invtID);
+            if (item == null) return Fail("Бараа олдсонгүй: " + invtID);
+            if (version != null && (string)version.Element("UseStandardPrice") == "Y")
+                item["StandardPrice"] = Dec((string)price.Element("NStandardPrice"));
+            return Ok();
+        }
+
+        public static CResult uspis_SEL_psSales(XDocument doc)
+        {
+            XElement sale = doc.Root;
+            var lines = new List<XElement>();
+            decimal total = 0;
+            foreach (XElement i in sale.Elements("SaleItems"))
+            {
+                string barCode = (string)i.Element("BarCode");
+                DataRow item = Find("inInventory", "BarCode", barCode);
+                if (item == null) return Fail("< " + barCode + " > баркодтой бараа бүртгэлгүй байна.");
+                decimal qty = decimal.Parse((string)i.Element("Qty"), CultureInfo.InvariantCulture), amount = qty * Dec(item["StandardPrice"]);
+                total += amount;
+                lines.Add(new XElement("Item", new XElement("InvtID", item["InvtID"]), new XElement("Descr", item["Descr"]),
+                    new XElement("Qty", qty), new XElement("ItemDueAmount", amount), new XElement("NHATAmt", 0)));
+            }
+            string salesNo = NextNo("PS");
+            DataRow cashier = Find("SysUser", "EmpCode", (string)sale.Element("CashierEmpCode"));
+            XElement head = new XElement("Sale", sale.Elements().Where(e => !e.HasElements && e.Name != "Result"),
+                new XElement("TxnDate", DateTime.Today.ToString("yyyy.MM.dd")), new XElement("TotalDueAmount", total),
+                new XElement("CashierName", cashier == null ? "" : cashier["EmpFLName"]));
+            head.SetElementValue("SalesNo", salesNo);
+            Put(Table("psSales"), head);
+            foreach (XElement line in lines.Concat(sale.Elements("SalePayments")))
+            {
+                line.SetElementValue("SalesNo", salesNo);
+                Put(Table(line.Name == "Item" ? "psSalesItem" : "psSalesPayment"), line);
+            }
+            DataTable answer = new DataTable("psSales");
+            answer.Columns.Add("SalesNo");
+            answer.Rows.Add(salesNo);
+            return Ok(answer);
+        }
+
+        public static CResult uspws_GET_psSales_Service(XDocument doc)
+        {
+            XElement req = doc.Root.Element("Sales");
+            string terminalID = (string)req.Element("TerminalID");
+            DateTime start = Day((string)req.Element("StartDate")), end = Day((string)req.Element("EndDate"));
+            DataTable sales = Where("psSales", r => r["TerminalID"].ToString() == terminalID && Day(r["TxnDate"].ToString()) >= start && Day(r["TxnDate"].ToString()) <= end);
+            return Ok(sales, Children(sales, "psSalesItem", "SalesNo"), Children(sales, "psSalesPayment", "SalesNo"));
+        }
+
+        private static DateTime Day(string date)
+        {
+            return DateTime.Parse(date.Replace('.', '-'), CultureInfo.InvariantCulture).Date;
+        }
         #endregion
     }
 }
@@ -222,6 +320,97 @@ namespace Infinity.Shared.S.Txn
             foreach (XElement c in doc.Root.Elements("custinfo"))
                 stored.Add(Put(Table("arCustomer"), c, Find("arCustomer", "CustID", (string)c.Element("CustID"))));
             return Ok(Where("arCustomer", stored.Contains));
+        }
+
+        public static CResult uspis_GET_InventoryAPI(XDocument doc)
+        {
+            var pairs = doc.Root.Elements("BusinessObject").Select(b => new { Field = (string)b.Element("FieldName"), Value = (string)b.Element("Value") }).ToList();
+            foreach (var p in pairs)
+                if (!Table("inInventory").Columns.Contains(p.Field)) return Fail("Талбар олдсонгүй: " + p.Field);
+            return Ok(Where("inInventory", r => pairs.All(p => r[p.Field].ToString() == p.Value)));
+        }
+
+        private static readonly Dictionary<string, string> InventoryColumns = new Dictionary<string, string>
+        {
+            { "PSPrice", "StandardPrice" }, { "SOPrice", "UnitPrice" }, { "SalesUnitID", "BaseUnitID" }, { "NoatRegister", "RegNo" }
+        };
+
+        public static CResult uspin_UPDATE_inInventory_NEW_Service(XDocument doc)
+        {
+            DataTable answer = new DataTable("inInventory");
+            answer.Columns.AddRange(new[] { new DataColumn("BarCode"), new DataColumn("InvtID"), new DataColumn("ResultDescr") });
+            foreach (XElement e in doc.Root.Elements("inInventory"))
+            {
+                string barCode = (string)e.Element("BarCode");
+                if (string.IsNullOrEmpty(barCode)) continue;
+                foreach (var c in InventoryColumns)
+                    if (e.Element(c.Key) != null) e.Element(c.Key).Name = c.Value;
+                e.Elements("ResultDescr").Remove();
+                DataRow item = Find("inInventory", "BarCode", barCode);
+                e.SetElementValue("InvtID", item == null ? NextNo("IN") : item["InvtID"]);
+                if (item == null) e.SetElementValue("SiteID", (string)e.Element("PrimarySiteID"));
+                item = Put(Table("inInventory"), e, item);
+                answer.Rows.Add(barCode, item["InvtID"], "");
+            }
+            return Ok(answer);
+        }
+
+        public static CResult uspps_UPDATE_psSalesPrice(XDocument doc)
+        {
+            XElement price = doc.Root.Element("psSalesPrice"), version = doc.Root.Element("psPriceVersion");
+            string invtID = (string)price.Element("InvtID");
+            DataRow item = Find("inInventory", "InvtID", invtID);
+            if (item == null) return Fail("Бараа олдсонгүй: " + invtID);
+            if (version != null && (string)version.Element("UseStandardPrice") == "Y")
+                item["StandardPrice"] = Dec((string)price.Element("NStandardPrice"));
+            return Ok();
+        }
+
+        public static CResult uspis_SEL_psSales(XDocument doc)
+        {
+            XElement sale = doc.Root;
+            var lines = new List<XElement>();
+            decimal total = 0;
+            foreach (XElement i in sale.Elements("SaleItems"))
+            {
+                string barCode = (string)i.Element("BarCode");
+                DataRow item = Find("inInventory", "BarCode", barCode);
+                if (item == null) return Fail("< " + barCode + " > баркодтой бараа бүртгэлгүй байна.");
+                decimal qty = decimal.Parse((string)i.Element("Qty"), CultureInfo.InvariantCulture), amount = qty * Dec(item["StandardPrice"]);
+                total += amount;
+                lines.Add(new XElement("Item", new XElement("InvtID", item["InvtID"]), new XElement("Descr", item["Descr"]),
+                    new XElement("Qty", qty), new XElement("ItemDueAmount", amount), new XElement("NHATAmt", 0)));
+            }
+            string salesNo = NextNo("PS");
+            DataRow cashier = Find("SysUser", "EmpCode", (string)sale.Element("CashierEmpCode"));
+            XElement head = new XElement("Sale", sale.Elements().Where(e => !e.HasElements && e.Name != "Result"),
+                new XElement("TxnDate", DateTime.Today.ToString("yyyy.MM.dd")), new XElement("TotalDueAmount", total),
+                new XElement("CashierName", cashier == null ? "" : cashier["EmpFLName"]));
+            head.SetElementValue("SalesNo", salesNo);
+            Put(Table("psSales"), head);
+            foreach (XElement line in lines.Concat(sale.Elements("SalePayments")))
+            {
+                line.SetElementValue("SalesNo", salesNo);
+                Put(Table(line.Name == "Item" ? "psSalesItem" : "psSalesPayment"), line);
+            }
+            DataTable answer = new DataTable("psSales");
+            answer.Columns.Add("SalesNo");
+            answer.Rows.Add(salesNo);
+            return Ok(answer);
+        }
+
+        public static CResult uspws_GET_psSales_Service(XDocument doc)
+        {
+            XElement req = doc.Root.Element("Sales");
+            string terminalID = (string)req.Element("TerminalID");
+            DateTime start = Day((string)req.Element("StartDate")), end = Day((string)req.Element("EndDate"));
+            DataTable sales = Where("psSales", r => r["TerminalID"].ToString() == terminalID && Day(r["TxnDate"].ToString()) >= start && Day(r["TxnDate"].ToString()) <= end);
+            return Ok(sales, Children(sales, "psSalesItem", "SalesNo"), Children(sales, "psSalesPayment", "SalesNo"));
+        }
+
+        private static DateTime Day(string date)
+        {
+            return DateTime.Parse(date.Replace('.', '-'), CultureInfo.InvariantCulture).Date;
         }
         #endregion
     }

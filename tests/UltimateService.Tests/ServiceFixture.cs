@@ -6,6 +6,7 @@ using System.Text;
 using System.Threading;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using Shared.Library;
 using Xunit;
 
 namespace UltimateService.Tests
@@ -56,6 +57,12 @@ namespace UltimateService.Tests
         public static string Login(string name = "tablet01", string password = "tab1234")
         {
             return (string)Get("Login?token=&Name=" + name + "&Password=" + password)["retData"]["Token"];
+        }
+
+        /// <summary>A station token: "user,password,siteID" encrypted with the key that the service decrypts with.</summary>
+        public static string Station(string user = "tablet01", string password = "tab1234", string siteID = "S01")
+        {
+            return Encryption.Encrypt("ENCRYPTION_KEY_PLACEHOLDER", user + "," + password + "," + siteID);
         }
     }
 
