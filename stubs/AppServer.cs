@@ -12,6 +12,7 @@ using System.Reflection;
 using System.Xml.Linq;
 using Infinity.SM.Entity;
 using Infinity.Shared.C.Globals;
+using Infinity.Shared.Entity;
 using Shared.Library;
 
 namespace Infinity.Shared.S
@@ -137,6 +138,17 @@ namespace Infinity.Shared.S
             return r;
         }
 
+        /// <summary>An element of the row's columns; "To=From" renames one.</summary>
+        public static XElement Pick(DataRow r, params string[] columns)
+        {
+            return new XElement("Row", columns.Select(c => c.Split('=')).Select(c => new XElement(c[0], r[c[c.Length - 1]])));
+        }
+
+        public static string UnknownBarCode(string barCode)
+        {
+            return "< " + barCode + " > баркодтой бараа бүртгэлгүй байна.";
+        }
+
         /// <summary>Stores each head element under a new number, and the item elements that share its link value (all when link is null) under the same number.</summary>
         public static CResult StoreDocs(XDocument doc, string head, string item, string noField, string itemNoField, string link, string prefix)
         {
@@ -208,7 +220,7 @@ namespace Infinity.Shared.S
             {
                 string barCode = (string)i.Element("BarCode");
                 DataRow item = Find("inInventory", "BarCode", barCode);
-                if (item == null) return Fail("< " + barCode + " > баркодтой бараа бүртгэлгүй байна.");
+                if (item == null) return Fail(UnknownBarCode(barCode));
                 decimal qty = decimal.Parse((string)i.Element("Qty"), CultureInfo.InvariantCulture), amount = qty * Dec(item["StandardPrice"]);
                 total += amount;
                 lines.Add(new XElement("Item", new XElement("InvtID", item["InvtID"]), new XElement("Descr", item["Descr"]),
@@ -239,6 +251,75 @@ namespace Infinity.Shared.S
             DateTime start = Day((string)req.Element("StartDate")), end = Day((string)req.Element("EndDate"));
             DataTable sales = Where("psSales", r => r["TerminalID"].ToString() == terminalID && Day(r["TxnDate"].ToString()) >= start && Day(r["TxnDate"].ToString()) <= end);
             return Ok(sales, Children(sales, "psSalesItem", "SalesNo"), Children(sales, "psSalesPayment", "SalesNo"));
+        }
+
+        public static CResult uspws_GET_WSReturn_Service(XDocument doc)
+        {
+            DataTable head = new DataTable("ReturnHeader"), lines = new DataTable("ReturnDetail");
+            Put(head, doc.Root.Element("ReturnHeader"));
+            foreach (XElement d in doc.Root.Elements("ReturnDetail"))
+            {
+                string barCode = (string)d.Element("BarCode");
+                DataRow item = Find("inInventory", "BarCode", barCode);
+                d.SetElementValue("InvtID", item == null ? "" : item["InvtID"]);
+                d.SetElementValue("ResultDescr", item == null ? UnknownBarCode(barCode) : "");
+                Put(lines, d);
+            }
+            return Ok(head, lines);
+        }
+
+        public static CResult uspws_GET_OrderItem_Service(XDocument doc)
+        {
+            DataTable items = Select("inInventory", doc);
+            items.Columns.Add("retType");
+            foreach (DataRow r in items.Rows)
+                r["retType"] = r["MaterialType"].ToString() == "" ? "1" : "0";
+            return Ok(items);
+        }
+
+        public static CResult uspws_GET_Reciept_from_Order_Service(XDocument doc)
+        {
+            string orderNo = (string)doc.Root.Element("OrderHeader").Element("OrderNo");
+            DataRow order = Find("poOrder", "OrderNo", orderNo);
+            if (order == null) return Fail("Захиалга олдсонгүй: " + orderNo);
+            DataTable head = new DataTable("inReceipt"), items = new DataTable("inReceiptItem");
+            Put(head, Pick(order, "SourceNo=OrderNo", "VendID", "SiteID=ShipSiteID", "TxnDate=OrderDate"));
+            foreach (DataRow line in Where("poOrderItem", r => r["OrderNo"].ToString() == orderNo).Rows)
+                Put(items, Pick(line, "InvtID", "ItemNo", "SiteID", "UnitID", "UnitQty", "UnitCost=UnitPrice", "UnitTotalCost=UnitAmt"));
+            return Ok(head, items);
+        }
+
+        public static CResult uspws_GET_Issue_Service(XDocument doc)
+        {
+            DataTable head = new DataTable("Issue"), lines = new DataTable("IssueItem");
+            Put(head, doc.Root.Element("Issue"));
+            foreach (XElement i in doc.Root.Elements("IssueItem"))
+            {
+                string invtID = (string)i.Element("InvtID");
+                DataRow item = Find("inInventory", "InvtID", invtID);
+                if (item == null) return Fail("Бараа олдсонгүй: " + invtID);
+                decimal qty = Dec((string)i.Element("UnitQty"));
+                i.SetElementValue("UnitTotalAmt", qty * Dec((string)i.Element("UnitPrice")));
+                i.SetElementValue("UnitTotalCost", qty * Dec(item["UnitCost"]));
+                Put(lines, i);
+            }
+            return Ok(head, lines);
+        }
+
+        public static CResult uspws_GET_TransferData_Service(XDocument doc)
+        {
+            DataTable head = new DataTable("TransferHeader"), lines = new DataTable("TransferDetail");
+            foreach (XElement h in doc.Root.Elements("TransferHeader"))
+                Put(head, h);
+            foreach (XElement d in doc.Root.Elements("TransferDetail"))
+            {
+                string barCode = (string)d.Element("BarCode");
+                DataRow item = Find("inInventory", "BarCode", barCode);
+                if (item == null) return Fail(UnknownBarCode(barCode));
+                d.SetElementValue("InvtID", item["InvtID"]);
+                Put(lines, d);
+            }
+            return Ok(head, lines);
         }
 
         private static DateTime Day(string date)
@@ -281,7 +362,7 @@ namespace Infinity.Shared.S.Txn
 
         public static CResult uspws_MOD_lgRequestReturnCrate_Service(XDocument doc)
         {
-            return StoreDocs(doc, "lgReturnCrate", "lgReturnCrateItem", "ReturnNo", "ReturnNo", "TabletReturnNo", "RC");
+            return StoreDocs(doc, "lgReturnCrate", "lgReturnCrateItem", "ReturnNo", "ReturnNo", "TabletReturnNo", "CR");
         }
 
         public static CResult uspin_GET_inTransferOrder(XDocument doc)
@@ -375,7 +456,7 @@ namespace Infinity.Shared.S.Txn
             {
                 string barCode = (string)i.Element("BarCode");
                 DataRow item = Find("inInventory", "BarCode", barCode);
-                if (item == null) return Fail("< " + barCode + " > баркодтой бараа бүртгэлгүй байна.");
+                if (item == null) return Fail(UnknownBarCode(barCode));
                 decimal qty = decimal.Parse((string)i.Element("Qty"), CultureInfo.InvariantCulture), amount = qty * Dec(item["StandardPrice"]);
                 total += amount;
                 lines.Add(new XElement("Item", new XElement("InvtID", item["InvtID"]), new XElement("Descr", item["Descr"]),
@@ -408,10 +489,161 @@ namespace Infinity.Shared.S.Txn
             return Ok(sales, Children(sales, "psSalesItem", "SalesNo"), Children(sales, "psSalesPayment", "SalesNo"));
         }
 
+        public static CResult uspws_GET_WSReturn_Service(XDocument doc)
+        {
+            DataTable head = new DataTable("ReturnHeader"), lines = new DataTable("ReturnDetail");
+            Put(head, doc.Root.Element("ReturnHeader"));
+            foreach (XElement d in doc.Root.Elements("ReturnDetail"))
+            {
+                string barCode = (string)d.Element("BarCode");
+                DataRow item = Find("inInventory", "BarCode", barCode);
+                d.SetElementValue("InvtID", item == null ? "" : item["InvtID"]);
+                d.SetElementValue("ResultDescr", item == null ? UnknownBarCode(barCode) : "");
+                Put(lines, d);
+            }
+            return Ok(head, lines);
+        }
+
+        public static CResult uspws_GET_OrderItem_Service(XDocument doc)
+        {
+            DataTable items = Select("inInventory", doc);
+            items.Columns.Add("retType");
+            foreach (DataRow r in items.Rows)
+                r["retType"] = r["MaterialType"].ToString() == "" ? "1" : "0";
+            return Ok(items);
+        }
+
+        public static CResult uspws_GET_Reciept_from_Order_Service(XDocument doc)
+        {
+            string orderNo = (string)doc.Root.Element("OrderHeader").Element("OrderNo");
+            DataRow order = Find("poOrder", "OrderNo", orderNo);
+            if (order == null) return Fail("Захиалга олдсонгүй: " + orderNo);
+            DataTable head = new DataTable("inReceipt"), items = new DataTable("inReceiptItem");
+            Put(head, Pick(order, "SourceNo=OrderNo", "VendID", "SiteID=ShipSiteID", "TxnDate=OrderDate"));
+            foreach (DataRow line in Where("poOrderItem", r => r["OrderNo"].ToString() == orderNo).Rows)
+                Put(items, Pick(line, "InvtID", "ItemNo", "SiteID", "UnitID", "UnitQty", "UnitCost=UnitPrice", "UnitTotalCost=UnitAmt"));
+            return Ok(head, items);
+        }
+
+        public static CResult uspws_GET_Issue_Service(XDocument doc)
+        {
+            DataTable head = new DataTable("Issue"), lines = new DataTable("IssueItem");
+            Put(head, doc.Root.Element("Issue"));
+            foreach (XElement i in doc.Root.Elements("IssueItem"))
+            {
+                string invtID = (string)i.Element("InvtID");
+                DataRow item = Find("inInventory", "InvtID", invtID);
+                if (item == null) return Fail("Бараа олдсонгүй: " + invtID);
+                decimal qty = Dec((string)i.Element("UnitQty"));
+                i.SetElementValue("UnitTotalAmt", qty * Dec((string)i.Element("UnitPrice")));
+                i.SetElementValue("UnitTotalCost", qty * Dec(item["UnitCost"]));
+                Put(lines, i);
+            }
+            return Ok(head, lines);
+        }
+
+        public static CResult uspws_GET_TransferData_Service(XDocument doc)
+        {
+            DataTable head = new DataTable("TransferHeader"), lines = new DataTable("TransferDetail");
+            foreach (XElement h in doc.Root.Elements("TransferHeader"))
+                Put(head, h);
+            foreach (XElement d in doc.Root.Elements("TransferDetail"))
+            {
+                string barCode = (string)d.Element("BarCode");
+                DataRow item = Find("inInventory", "BarCode", barCode);
+                if (item == null) return Fail(UnknownBarCode(barCode));
+                d.SetElementValue("InvtID", item["InvtID"]);
+                Put(lines, d);
+            }
+            return Ok(head, lines);
+        }
+
         private static DateTime Day(string date)
         {
             return DateTime.Parse(date.Replace('.', '-'), CultureInfo.InvariantCulture).Date;
         }
         #endregion
+    }
+}
+
+namespace Infinity.Shared.S.Txns
+{
+    using static Infinity.Shared.S.AppServer;
+
+    /// <summary>The posting transactions: each stores the document and its lines under a new number.</summary>
+    public static class CMainTxn
+    {
+        public static CResult DoTxn_IN_004(CInIssue issue, CInIssueItems items) { return Post(issue, items, "Issue", "IssueNo", "IS"); }
+
+        public static CResult DoTxn_IN_002(CInTransfer transfer, CInTransferItems items) { return Post(transfer, items, "inTransfer", "TransferNo", "TR"); }
+
+        public static CResult DoTxn_WS_015(CWsPurchaseReturn pReturn, CWsPurchaseReturnItems items) { return Post(pReturn, items, "wsPurchaseReturn", "PReturnNo", "PR"); }
+
+        public static CResult DoTxn_PO_002(CPoOrder order, CPoOrderItems items) { return Post(order, items, "poOrder", "OrderNo", "PO"); }
+
+        public static CResult DoTxn_IN_008(CInReceipt receipt, CInReceiptItems items) { return Post(receipt, items, "inReceipt", "ReceiptNo", "RC"); }
+
+        /// <summary>
+        /// A line whose UnitQty is not above 0 fails the whole document. Table 0 holds the number,
+        /// table 1 every line with its keys and ResultDescr. RowStatus "U" replaces the document it names.
+        /// </summary>
+        private static CResult Post<T>(CEntity head, List<T> lines, string table, string noField, string prefix) where T : CEntity
+        {
+            DataTable answer = new DataTable(table), result = new DataTable(table + "Item");
+            answer.Columns.Add(noField);
+            string[] keys = new[] { "InvtID", "ItemNo", "CostLicenseNo", "TransferItemID" }.Where(k => typeof(T).GetField(k) != null).ToArray();
+            foreach (string k in keys.Concat(new[] { "ResultDescr" }))
+                result.Columns.Add(k);
+            bool failed = false;
+            for (int n = 0; n < lines.Count; n++)
+            {
+                if ((int)Get(lines[n], "ItemNo") == 0) Set(lines[n], "ItemNo", n + 1);
+                bool bad = (decimal)Get(lines[n], "UnitQty") <= 0;
+                failed |= bad;
+                result.Rows.Add(keys.Select(k => Get(lines[n], k)).Concat(new object[] { bad ? "Тоо хэмжээ 0-ээс их байх ёстой." : "" }).ToArray());
+            }
+            if (failed)
+            {
+                DataSet ds = new DataSet();
+                ds.Tables.AddRange(new[] { answer, result });
+                return Fail("Баримтад алдаатай мөр байна.", ds);
+            }
+            string no = (string)Get(head, noField);
+            if ((string)Get(head, "RowStatus") == "U")
+            {
+                DataRow old = Find(table, noField, no);
+                if (old == null) return Fail("Баримт олдсонгүй: " + no);
+                Table(table).Rows.Remove(old);
+                foreach (DataRow r in Table(table + "Item").Rows.Cast<DataRow>().Where(r => r[noField].ToString() == no).ToList())
+                    Table(table + "Item").Rows.Remove(r);
+            }
+            else
+                no = NextNo(prefix);
+            Set(head, noField, no);
+            Put(Table(table), ToXml(head));
+            foreach (T line in lines)
+            {
+                Set(line, noField, no);
+                Put(Table(table + "Item"), ToXml(line));
+            }
+            answer.Rows.Add(no);
+            return Ok(answer, result);
+        }
+
+        private static object Get(object entity, string field)
+        {
+            FieldInfo f = entity.GetType().GetField(field);
+            return f == null ? null : f.GetValue(entity);
+        }
+
+        private static void Set(object entity, string field, object value)
+        {
+            entity.GetType().GetField(field).SetValue(entity, value);
+        }
+
+        private static XElement ToXml(object entity)
+        {
+            return new XElement("Row", entity.GetType().GetFields().Select(f => new XElement(f.Name, Convert.ToString(f.GetValue(entity), CultureInfo.InvariantCulture))));
+        }
     }
 }

@@ -36,7 +36,7 @@ namespace UltimateService.Tests
                 lgReturnCrateItem = new[] { new { TabletReturnNo = "TC-1", ItemNo = 1, InvtID = "I003", UnitQty = 5 } }
             });
             JToken head = res["retData"]["lgReturnCrate"].Single();
-            Assert.StartsWith("RC", (string)head["ReturnNo"]);
+            Assert.StartsWith("CR", (string)head["ReturnNo"]);
             Assert.Equal("20261214", (string)head["PerPost"]);
             Assert.Equal(110m, (decimal)head["TotalUnitCostVAT"]);
             Assert.Equal("DV01", (string)head["CpnyID"]);
