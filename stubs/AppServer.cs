@@ -39,8 +39,11 @@ namespace Infinity.Shared.S
             lock (Data)
             {
                 try { return (CResult)m.Invoke(null, args); }
-                catch (TargetInvocationException ex) { return Fail(ex.InnerException.Message); }
-                catch (Exception ex) { return Fail(ex.Message); }
+                catch (Exception ex)
+                {
+                    while (ex is TargetInvocationException && ex.InnerException != null) ex = ex.InnerException;
+                    return Fail(ex.Message);
+                }
             }
         }
 
