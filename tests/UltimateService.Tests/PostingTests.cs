@@ -20,22 +20,27 @@ namespace UltimateService.Tests
     [Collection("service")]
     public class PostingTests
     {
-        private static JObject PostIssue(decimal secondQty)
+        private static JObject PostIssue(decimal secondQty, string issueNo = "")
         {
             return Post("Issue", new
             {
                 token = Station(),
-                Issue = new { TabletNo = "TB-H1", CustID = "C001" },
+                Issue = new { IssueNo = issueNo, TabletNo = "TB-H1", CustID = "C001" },
                 IssueItem = new[] { new { InvtID = "I001", ItemNo = 1, UnitQty = 2m, UnitPrice = 1500m }, new { InvtID = "I002", ItemNo = 2, UnitQty = secondQty, UnitPrice = 1000m } }
             });
         }
 
         [Fact]
-        public void IssuePostsAndAnswersTheNewIssueNo()
+        public void IssuePostsAndAnswersTheNewIssueNoAndUpdatesANamedOne()
         {
             JObject res = PostIssue(1);
             Assert.Equal(0, (int)res["retType"]);
-            Assert.StartsWith("IS", (string)res["retData"]["Issue"]["IssueNo"]);
+            string issueNo = (string)res["retData"]["Issue"]["IssueNo"];
+            Assert.StartsWith("IS", issueNo);
+
+            res = PostIssue(3, issueNo);
+            Assert.Equal(0, (int)res["retType"]);
+            Assert.Equal(issueNo, (string)res["retData"]["Issue"]["IssueNo"]);
         }
 
         [Fact]
@@ -43,7 +48,7 @@ namespace UltimateService.Tests
         {
             JObject res = PostIssue(0);
             Assert.NotEqual(0, (int)res["retType"]);
-            Assert.Null((string)res["retData"]["Issue"]["IssueNo"]);
+            Assert.Equal("", (string)res["retData"]["Issue"]["IssueNo"]);
             Assert.Equal("", (string)res["retData"]["IssueItem"][0]["ResultDescr"]);
             Assert.NotEmpty((string)res["retData"]["IssueItem"][1]["ResultDescr"]);
         }
