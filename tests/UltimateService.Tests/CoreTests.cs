@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SqlClient;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -61,6 +64,38 @@ namespace UltimateService.Tests
             JObject res = Get("sales?qr=1");
             Assert.Equal(1000m, (decimal)res["amount"]);
             Assert.Equal(2, res["products"].Count());
+        }
+
+        [Fact]
+        public void GetsalesAnswersTheHeldSalesBillAndNothingForAnUnknownQR()
+        {
+            JObject res = Get("getsales?qr=QR1001");
+            Assert.Equal(15000m, (decimal)res["amount"]);
+            Assert.Equal("DV01", (string)res["title"]);
+            Assert.Equal("DV01 T01", (string)res["sub_title"]);
+            Assert.Equal((15000m / 11).ToString(), (string)res["noat"]);
+            Assert.Equal(new[] { "1001:Ус 0.5л:2:10000", "1002:Талх:1:5000" },
+                res["products"].Select(p => p["tag"] + ":" + p["product_name"] + ":" + (decimal)p["quantity"] + ":" + (decimal)p["price"]));
+
+            Assert.Empty(Get("getsales?qr=QR9999")["products"]);
+        }
+
+        [Fact]
+        public void ChecksalesStoresTheText()
+        {
+            string text = "Төлөгдсөн 'QR1001' " + Guid.NewGuid();
+            JObject res = Get("checksales?txndata=" + Uri.EscapeDataString(text));
+            Assert.Equal(0, (int)res["retType"]);
+            Assert.Equal("Амжилттай", (string)res["retDesc"]);
+
+            var stored = new List<string>();
+            using (var conn = new SqlConnection("Server=127.0.0.1; uid=sa; pwd=; database=InfinitySystem"))
+            {
+                conn.Open();
+                using (SqlDataReader reader = new SqlCommand("SELECT TxnData FROM InfinityPOS..psSalesMCHATResponse", conn).ExecuteReader())
+                    while (reader.Read()) stored.Add(reader.GetString(0));
+            }
+            Assert.Contains(text, stored);
         }
     }
 }
