@@ -55,6 +55,7 @@ namespace DaldeVan
         private static string mDatabase = "InfinitySystem";
         private static string mLoginID = "sa";
         private static string mLoginPassword = "<DB_PASSWORD>";
+        [ThreadStatic]
         private static SqlConnection connection = null;
 
         #region Public Properties
@@ -93,6 +94,7 @@ namespace DaldeVan
         {
             try
             {
+                DisConnect();
                 connection = new SqlConnection("Server = " + mServer + "; uid = " + LoginID + "; pwd = " + mLoginPassword + "; database = " + mDatabase + ";User Id = " + mLoginID + "; Password = " + mLoginPassword);
                 connection.Open();
                 if (connection.State != System.Data.ConnectionState.Open)

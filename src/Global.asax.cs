@@ -1,5 +1,6 @@
 using System;
 using System.Configuration;
+using System.Web;
 
 namespace DaldeVan
 {
@@ -11,6 +12,13 @@ namespace DaldeVan
             Database.DatabaseName = ConfigurationManager.AppSettings["DbName"];
             Database.LoginID = ConfigurationManager.AppSettings["DbLogin"];
             Database.LoginPassword = ConfigurationManager.AppSettings["DbPassword"];
+        }
+
+        protected void Application_EndRequest(object sender, EventArgs e)
+        {
+            // The session that UltimateService.DLogin opened serves this request alone.
+            if (Context.Items["DLoginToken"] != null)
+                HttpRuntime.Cache.Remove(Context.Items["DLoginToken"].ToString());
         }
     }
 }

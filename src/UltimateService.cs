@@ -193,7 +193,7 @@ namespace DaldeVan
                         tRCobj.CpnyID = __globals.LoggedSysuser.CpnyID;
                         tRCobj.ToCpnyID = __globals.LoggedSysuser.CpnyID;
                         tRCobj.TxnEmpCode = __globals.LoggedSysuser.EmpCode;
-                        tRCobj.PerPost = tRCobj.TxnDate.Replace(".", "").PadLeft(6);
+                        tRCobj.PerPost = tRCobj.TxnDate.Replace(".", "").PadLeft(6).Substring(0, 6);
                         tRCobj.TotalUnitCostVAT = tRCobj.TotalUnitCostVAT / 10;
                         tRCobj.Rlsed = 0;
                         tRCobj.CreatedUserName = __globals.LoggedSysuser.UserName;
@@ -206,7 +206,7 @@ namespace DaldeVan
                             tRObj.TabletReItemNo = tRObj.ItemNo;
                             tRObj.CpnyID = __globals.LoggedSysuser.CpnyID;
                             tRObj.TxnDate = tRCobj.TxnDate;
-                            tRObj.PerPost = tRCobj.TxnDate.Replace(".", "").PadLeft(6);
+                            tRObj.PerPost = tRCobj.TxnDate.Replace(".", "").PadLeft(6).Substring(0, 6);
                         }
                     }
 
@@ -238,9 +238,9 @@ namespace DaldeVan
                 {
                     string xml = "<NewDataSet>"
                              + "<BusinessObject>"
-                             + "<TransferOrderNo>" + TransferOrderNo + "</TransferOrderNo>"
-                             + "<OrderType>" + OrderType + "</OrderType>"
-                             + "<UserID>" + UserID + "</UserID>"
+                             + "<TransferOrderNo>" + XmlText(TransferOrderNo) + "</TransferOrderNo>"
+                             + "<OrderType>" + XmlText(OrderType) + "</OrderType>"
+                             + "<UserID>" + XmlText(UserID) + "</UserID>"
                              + "</BusinessObject>"
                              + "</NewDataSet>";
                     CResult res = ExecuteStoredProc(__globals, "uspin_GET_inTransferOrder", "IN", xml);
@@ -281,6 +281,7 @@ namespace DaldeVan
                         ((connExpireMin > 0) ? TimeSpan.FromMinutes(connExpireMin) : Cache.NoSlidingExpiration),
                         CacheItemPriority.NotRemovable,
                         (String key, Object value, CacheItemRemovedReason reason) => { if (value != null) (value as CGlobalsERP).Remote.Disconnect(); });
+                    Context.Items["DLoginToken"] = token;
 
                     return token;
                 }
@@ -311,7 +312,7 @@ namespace DaldeVan
                     foreach (INIssueInfo tRObj in Issues)
                     {
                         DataSet dsCheck = new DataSet();
-                        lRes = ExecuteStoredProc(__globals, "uspws_CHECK_DIssue_Service", "IN", "<NewDataSet><Issue><IssueNo>" + tRObj.Issue.SourceTxnNo + "</IssueNo></Issue></NewDataSet>");
+                        lRes = ExecuteStoredProc(__globals, "uspws_CHECK_DIssue_Service", "IN", "<NewDataSet><Issue><IssueNo>" + XmlText(tRObj.Issue.SourceTxnNo) + "</IssueNo></Issue></NewDataSet>");
 
                         if (lRes.retType == (int)ErrorCodes.SUCCESS)
                         {
@@ -377,7 +378,7 @@ namespace DaldeVan
                 string token = DLogin("Admin", "PASSWORD_PLACEHOLDER");
                 if (CheckLogin(token, out __globals))
                 {
-                    string strSQL = "<NewDataSet><Price><CustID>" + CustID + "</CustID><InvtID>" + InvtID + "</InvtID></Price></NewDataSet>";
+                    string strSQL = "<NewDataSet><Price><CustID>" + XmlText(CustID) + "</CustID><InvtID>" + XmlText(InvtID) + "</InvtID></Price></NewDataSet>";
                     CResult lRes = ExecuteStoredProc(__globals, "uspws_GET_soSalesPrice_Service", "SM", strSQL);
                     if (lRes.retType != (int)ErrorCodes.SUCCESS)
                     {
@@ -404,7 +405,7 @@ namespace DaldeVan
                 string token = DLogin("Admin", "PASSWORD_PLACEHOLDER");
                 if (CheckLogin(token, out __globals))
                 {
-                    string strSQL = "<NewDataSet><Price><CustID>" + CustID + "</CustID></Price></NewDataSet>";
+                    string strSQL = "<NewDataSet><Price><CustID>" + XmlText(CustID) + "</CustID></Price></NewDataSet>";
                     CResult lRes = ExecuteStoredProc(__globals, "uspws_GET_arCustomer_Service", "SM", strSQL);
                     if (lRes.retType != (int)ErrorCodes.SUCCESS)
                     {
@@ -801,7 +802,7 @@ namespace DaldeVan
                 
                 bool isErr = false;
 
-                string pParams = "<NewDataSet><Inventory><SiteID>" + siteID + "</SiteID><BarCode>" + itm.BarCode + "</BarCode></Inventory></NewDataSet>";
+                string pParams = "<NewDataSet><Inventory><SiteID>" + XmlText(siteID) + "</SiteID><BarCode>" + XmlText(itm.BarCode) + "</BarCode></Inventory></NewDataSet>";
                 result = ExecuteStoredProc(_globals, "uspws_GET_OrderItem_Service", "IN", pParams);
                 if (result.retType != (int)ErrorCodes.SUCCESS)
                 {
@@ -855,8 +856,8 @@ namespace DaldeVan
                 itm.CpnyID = _globals.CompanyID;
                 itm.SiteID = siteID;
                 itm.BaseUnitQty = itm.UnitQty;
-                itm.BaseUnitPrice = itm.UnitQty * itm.UnitPrice;
-                itm.BaseUnitAmt = itm.UnitAmt;
+                itm.BaseUnitPrice = itm.UnitPrice;
+                itm.BaseUnitAmt = itm.UnitQty * itm.UnitPrice;
                 itm.RowStatus = "I";
             }
             
@@ -1129,9 +1130,9 @@ namespace DaldeVan
                         CResult lRet = new CResult();
                         string pParams = "<NewDataSet>"
                        + "<Sales>"
-                       + "<TerminalID>" + TerminalID + "</TerminalID>"
-                       + "<StartDate>" + StartDate + "</StartDate>"
-                       + "<EndDate>" + EndDate + "</EndDate>"
+                       + "<TerminalID>" + XmlText(TerminalID) + "</TerminalID>"
+                       + "<StartDate>" + XmlText(StartDate) + "</StartDate>"
+                       + "<EndDate>" + XmlText(EndDate) + "</EndDate>"
                        + "</Sales>"
                        + "</NewDataSet>";
                         lRet = ExecuteStoredProc(__globals, "uspws_GET_psSales_Service", "PS", pParams);
@@ -1238,7 +1239,7 @@ namespace DaldeVan
 
                         if (Isfilter == "N")
                         {
-                            pParams = "<NewDataSet><BusinessObject><FieldName>SiteID</FieldName><Value>" + SiteID + "</Value></BusinessObject></NewDataSet>";
+                            pParams = "<NewDataSet><BusinessObject><FieldName>SiteID</FieldName><Value>" + XmlText(SiteID) + "</Value></BusinessObject></NewDataSet>";
                         }
                         else
                         {
@@ -1250,7 +1251,7 @@ namespace DaldeVan
                                 return;
                             }
                             else
-                                pParams = "<NewDataSet><BusinessObject><FieldName>SiteID</FieldName><Value>" + SiteID + "</Value></BusinessObject><BusinessObject><FieldName>" + FieldName + "</FieldName><Value>" + Value + "</Value></BusinessObject></NewDataSet>";
+                                pParams = "<NewDataSet><BusinessObject><FieldName>SiteID</FieldName><Value>" + XmlText(SiteID) + "</Value></BusinessObject><BusinessObject><FieldName>" + XmlText(FieldName) + "</FieldName><Value>" + XmlText(Value) + "</Value></BusinessObject></NewDataSet>";
                         }
 
                         lRet = ExecuteStoredProc(__globals, "uspis_GET_InventoryAPI", "SM", pParams);
@@ -1365,19 +1366,19 @@ namespace DaldeVan
         [ScriptMethod(ResponseFormat = ResponseFormat.Json)]
         public void changePrice(string token, string VersionID, List<InventoryProduct> InventoryProduct)
         {
-            string decodedString = Encryption.Decrypt("ENCRYPTION_KEY_PLACEHOLDER", token);
-            string[] wordArray = decodedString.Split(',');
-            string UserName = wordArray[0];
-            string Password = wordArray[1];
-            string SiteID = wordArray[2];
-            string newToken = DLogin(UserName, Password);
-            DataTable tError = new DataTable();
-            tError.Columns.Add("InvtID", typeof(string));
-            tError.Columns.Add("ResultDescr", typeof(string));
-            CResult lRet = new CResult();
-            int rowValue = 0;
             try
             {
+                string decodedString = Encryption.Decrypt("ENCRYPTION_KEY_PLACEHOLDER", token);
+                string[] wordArray = decodedString.Split(',');
+                string UserName = wordArray[0];
+                string Password = wordArray[1];
+                string SiteID = wordArray[2];
+                string newToken = DLogin(UserName, Password);
+                DataTable tError = new DataTable();
+                tError.Columns.Add("InvtID", typeof(string));
+                tError.Columns.Add("ResultDescr", typeof(string));
+                CResult lRet = new CResult();
+                int rowValue = 0;
                 CGlobalsERP __globals = null;
                 {
                     if (CheckLogin(newToken, out __globals))
@@ -1418,13 +1419,13 @@ namespace DaldeVan
         public void GenerateToken(string token, string UserID, string Password, string SiteID)
         {
             CResult lRet = new CResult();
-            string decodedString = Encryption.Decrypt("ENCRYPTION_KEY_PLACEHOLDER", token);
-            string[] wordArray = decodedString.Split(',');
-            string UserName = wordArray[0];
-            string PsWord = wordArray[1];
-            string newToken = DLogin(UserName, PsWord);
             try
             {
+                string decodedString = Encryption.Decrypt("ENCRYPTION_KEY_PLACEHOLDER", token);
+                string[] wordArray = decodedString.Split(',');
+                string UserName = wordArray[0];
+                string PsWord = wordArray[1];
+                string newToken = DLogin(UserName, PsWord);
                 CGlobalsERP __globals = null;
                 if (CheckLogin(newToken, out __globals))
                 {
@@ -1529,6 +1530,11 @@ namespace DaldeVan
             return value == null ? "" : value.Replace("'", "''");
         }
 
+        private static string XmlText(string value)
+        {
+            return value == null ? "" : System.Security.SecurityElement.Escape(value);
+        }
+
         private string GenerateToken()
         {
             byte[] time = Guid.NewGuid().ToByteArray();
@@ -1548,7 +1554,10 @@ namespace DaldeVan
                 lRet = userAccess.Login(_globals.ProgID, _globals.CompanyID, _globals.LoggedTerminal.SiteID, _globals.LoggedTerminal.TerminalNo
                            , _globals.SystemDate, uname, pass, _globals.ConnectionMode);
                 if (lRet.retType != (int)ErrorCodes.SUCCESS)
+                {
+                    _globals.Remote.Disconnect();
                     return lRet.retDesc;
+                }
 
                 _globals.UserID = _globals.UserID.Trim();
                 _globals.LoggedTerminal.SiteNameMon = CShared.ToStr(((object[])lRet.retParams)[0]);
@@ -1560,7 +1569,7 @@ namespace DaldeVan
                 _globals.Remote.IsLogged = true;
                 CSysUserCont userCont = new CSysUserCont(_globals);
                 lRet = userCont.GetEntity(_globals.UserID);
-                if (lRet.retType != (int)ErrorCodes.SUCCESS) return lRet.retDesc;
+                if (lRet.retType != (int)ErrorCodes.SUCCESS) { _globals.Remote.Disconnect(); return lRet.retDesc; }
                 _globals.LoggedSysuser = lRet.retData as CSysUser;
             }
             else

@@ -11,6 +11,7 @@ using DaldeVan;
 using Newtonsoft.Json;
 using System.Xml.Serialization;
 using System.Xml.Linq;
+using System.Runtime.CompilerServices;
 
 namespace DaldeVan.Functions
 {
@@ -40,12 +41,15 @@ namespace DaldeVan.Functions
             return response;
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static CResult saveIssue(CInIssue inIssueEntity, CInIssueItems inIssueItemsEntity, INIssueInfo iNIssueInfo, string pTabletNo)
         {
             CResult response = null;
+            // The cache key holds the request too, so only a resend of the same issue is found.
+            string tRequest = inIssueEntity.TabletNo + JsonConvert.SerializeObject(iNIssueInfo);
             // mTabletNo is static, so it holds the last tablet to post an issue across all
             // requests.
-            if (UltimateService.mTabletNo != pTabletNo)
+            if (UltimateService.mTabletNo != pTabletNo || !getIssueResponse(tRequest, "Issue", out response))
             {
 
                 response = SystemManage.Execute("Infinity.Shared.S.Txns", "CMainTxn", "DoTxn_IN_004", inIssueEntity, inIssueItemsEntity);
@@ -62,13 +66,13 @@ namespace DaldeVan.Functions
                         {
                             // A null CostLicenseNo concatenates to '', so it matches rows where
                             // CostLicenseNo is null or empty.
-                            DataRow[] rows = ds.Tables[1].Select("InvtID ='" + iNIssueItem.InvtID + "' AND ISNULL(CostLicenseNo, '') = '" + iNIssueItem.CostLicenseNo + "'");
+                            DataRow[] rows = ds.Tables[1].Select("InvtID ='" + (iNIssueItem.InvtID ?? "").Replace("'", "''") + "' AND ISNULL(CostLicenseNo, '') = '" + (iNIssueItem.CostLicenseNo ?? "").Replace("'", "''") + "'");
                             if (rows.Length > 0)
                                 iNIssueItem.ResultDescr = rows[0]["ResultDescr"].ToString();
                         }
                     }
                     response.retData = iNIssueInfo;
-                    saveCashIssueResult(inIssueEntity.TabletNo, "Issue", response);
+                    saveCashIssueResult(tRequest, "Issue", response);
                     // This is set only after caching, so a repeat from this tablet finds the
                     // cached entry.
                     UltimateService.mTabletNo = pTabletNo;
@@ -81,26 +85,26 @@ namespace DaldeVan.Functions
                     if (ds.Tables.Count > 0)
                         iNIssueInfo.Issue.IssueNo = ds.Tables[0].Rows[0]["IssueNo"].ToString();
                     response.retData = iNIssueInfo;
-                    saveCashIssueResult(inIssueEntity.TabletNo, "Issue", response);
+                    saveCashIssueResult(tRequest, "Issue", response);
                     UltimateService.mTabletNo = pTabletNo;
                 }
             }
             else
             {
-                // The key is TabletNo plus "Issue". The response stays null when nothing is
-                // cached.
-                getIssueResponse(inIssueEntity.TabletNo, "Issue", out response);
+                // The key is TabletNo, the request and "Issue"; it is cached when this is reached.
+                getIssueResponse(tRequest, "Issue", out response);
             }
             return response;
         }
 
         /// <summary>
-        /// The key is tabletNo + txnType, so "T7" plus "Tran" gives "T7Tran". Cache.Add keeps any
-        /// existing entry under that key rather than replacing it. The 30 seconds are sliding and
-        /// reset on each read.
+        /// The key is tabletNo + txnType, so "T7" plus "Tran" gives "T7Tran". Any existing entry
+        /// under that key is removed first, so Cache.Add stores the new one. The 30 seconds are
+        /// sliding and reset on each read.
         /// </summary>
         private static void saveCashIssueResult(String tabletNo, String txnType, Object response)
         {
+            System.Web.HttpRuntime.Cache.Remove(tabletNo + txnType);
             System.Web.HttpRuntime.Cache.Add(tabletNo + txnType
                 , response
                 , null
@@ -161,13 +165,15 @@ namespace DaldeVan.Functions
             return response;
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static CResult saveTransfer(CInTransfer pInTransfer, CInTransferItems pInTransferItems, TransferInfo tranInfo, string pTabletNo)
         {
             CResult response = null;
+            string tRequest = pInTransfer.TabletNo + JsonConvert.SerializeObject(tranInfo);
 
             // A separate static field is used, so transfers and issues from one tablet do not
             // block each other.
-            if (UltimateService.mTabletNoTransfer != pTabletNo)
+            if (UltimateService.mTabletNoTransfer != pTabletNo || !getIssueResponse(tRequest, "Tran", out response))
             {
                 response = SystemManage.Execute("Infinity.Shared.S.Txns", "CMainTxn", "DoTxn_IN_002", pInTransfer, pInTransferItems);
 
@@ -177,21 +183,24 @@ namespace DaldeVan.Functions
                     DataSet ds = response.retData as DataSet;
 
 
-                    foreach (TransferItem tt in tranInfo.TransferDetail)
+                    if (ds.Tables.Count > 1)
                     {
-                        // Items are matched on InvtID and ItemNo. Items with no matching row keep
-                        // their values.
-                        DataRow[] rows = ds.Tables[1].Select("InvtID='" + tt.InvtID + "' AND ItemNo = '" + tt.ItemNo.ToString() + "'");
-                        if (rows.Length > 0)
+                        foreach (TransferItem tt in tranInfo.TransferDetail)
                         {
-                            tt.TransferItemID = rows[0]["TransferItemID"].ToString();
-                            tt.ResultDescr = rows[0]["ResultDescr"].ToString();
+                            // Items are matched on InvtID and ItemNo. Items with no matching row keep
+                            // their values.
+                            DataRow[] rows = ds.Tables[1].Select("InvtID='" + (tt.InvtID ?? "").Replace("'", "''") + "' AND ItemNo = '" + tt.ItemNo.ToString() + "'");
+                            if (rows.Length > 0)
+                            {
+                                tt.TransferItemID = rows[0]["TransferItemID"].ToString();
+                                tt.ResultDescr = rows[0]["ResultDescr"].ToString();
+                            }
                         }
                     }
 
 
                     response.retData = tranInfo;
-                    saveCashIssueResult(pInTransfer.TabletNo, "Tran", response);
+                    saveCashIssueResult(tRequest, "Tran", response);
                     UltimateService.mTabletNoTransfer = pTabletNo;
 
                 }
@@ -209,13 +218,13 @@ namespace DaldeVan.Functions
                     // The transfer number is also returned in retDesc.
                     response.retDesc = ds.Tables[0].Rows[0]["TransferNo"].ToString();
                     response.retData = tranInfo;
-                    saveCashIssueResult(pInTransfer.TabletNo, "Tran", response);
+                    saveCashIssueResult(tRequest, "Tran", response);
                     UltimateService.mTabletNoTransfer = pTabletNo;
                 }
             }
             else
             {
-                getIssueResponse(pInTransfer.TabletNo, "Tran", out response);
+                getIssueResponse(tRequest, "Tran", out response);
             }
             return response;
         }

@@ -37,7 +37,7 @@ namespace UltimateService.Tests
             });
             JToken head = res["retData"]["lgReturnCrate"].Single();
             Assert.StartsWith("CR", (string)head["ReturnNo"]);
-            Assert.Equal("20261214", (string)head["PerPost"]);
+            Assert.Equal("202612", (string)head["PerPost"]);
             Assert.Equal(110m, (decimal)head["TotalUnitCostVAT"]);
             Assert.Equal("DV01", (string)head["CpnyID"]);
             Assert.Equal("E0102", (string)head["TxnEmpCode"]);
@@ -51,7 +51,7 @@ namespace UltimateService.Tests
             Assert.Equal("S02", (string)data["TransferOrder"].Single()["ToSiteID"]);
             Assert.Equal(new[] { "I001", "I002" }, data["TransferOrderItem"].Select(i => (string)i["InvtID"]));
 
-            data = Get("getTransferOrder?token=" + token + "&TransferOrderNo=TO-0&OrderType=T&UserID=tablet01")["retData"];
+            data = Get("getTransferOrder?token=" + token + "&TransferOrderNo=TO%260&OrderType=T&UserID=tablet01")["retData"];
             Assert.Empty(data["TransferOrder"]);
             Assert.Empty(data["TransferOrderItem"]);
         }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Linq;
+using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using Xunit;
 using static UltimateService.Tests.ServiceFixture;
@@ -78,6 +79,9 @@ namespace UltimateService.Tests
                 res["products"].Select(p => p["tag"] + ":" + p["product_name"] + ":" + (decimal)p["quantity"] + ":" + (decimal)p["price"]));
 
             Assert.Empty(Get("getsales?qr=QR9999")["products"]);
+
+            decimal[] together = Task.WhenAll(Enumerable.Range(0, 10).Select(i => Task.Run(() => (decimal)Get("getsales?qr=QR1001")["amount"]))).Result;
+            Assert.All(together, amount => Assert.Equal(15000m, amount));
         }
 
         [Fact]

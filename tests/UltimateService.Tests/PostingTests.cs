@@ -125,7 +125,11 @@ namespace UltimateService.Tests
             string issueNo = ((INIssueInfo)first.retData).Issue.IssueNo;
             Assert.StartsWith("IS", issueNo);
             Assert.Same(first, SaveIssue("TB-I1", 2));
+            Assert.NotEqual(issueNo, ((INIssueInfo)SaveIssue("TB-I1", 3).retData).Issue.IssueNo);
             Assert.NotEqual(issueNo, ((INIssueInfo)SaveIssue("TB-I2", 2).retData).Issue.IssueNo);
+            CResult again = SaveIssue("TB-I1", 2);
+            Assert.NotSame(first, again);
+            Assert.Same(again, SaveIssue("TB-I1", 2));
 
             INIssueInfo failed = (INIssueInfo)SaveIssue("TB-I3", 0).retData;
             Assert.Null(failed.Issue.IssueNo);
@@ -148,6 +152,7 @@ namespace UltimateService.Tests
             Assert.StartsWith("TR", transferNo);
             Assert.Equal(transferNo, first.retDesc);
             Assert.Same(first, SaveTransfer("TB-T1", 5));
+            Assert.NotEqual(transferNo, SaveTransfer("TB-T1", 6).retDesc);
             Assert.NotEqual(transferNo, SaveTransfer("TB-T2", 5).retDesc);
 
             TransferItem failed = ((TransferInfo)SaveTransfer("TB-T3", 0).retData).TransferDetail[0];

@@ -57,7 +57,7 @@ namespace UltimateService.Tests
                 token = Station(),
                 Inventory = new[]
                 {
-                    new { BarCode = "8650009990001", Descr = "Шинэ бараа", PSPrice = 700m },
+                    new { BarCode = "8650009990001", Descr = "Ус & шүүс", PSPrice = 700m },
                     new { BarCode = "8650001000028", Descr = "Ус 1.5л", PSPrice = 1100m },
                     new { BarCode = "", Descr = "Баркодгүй", PSPrice = 1m }
                 }
@@ -69,6 +69,7 @@ namespace UltimateService.Tests
             JToken added = Inventory(Station(), "BarCode", "8650009990001")["retData"].Single();
             Assert.Equal((string)res["retData"][0]["InvtID"], (string)added["InvtID"]);
             Assert.Equal(700m, (decimal)added["PSPrice"]);
+            Assert.Equal((string)added["InvtID"], (string)Inventory(Station(), "Descr", "Ус & шүүс")["retData"].Single()["InvtID"]);
             Assert.Equal("Ус 1.5л", (string)Inventory(Station(), "InvtID", "I002")["retData"].Single()["Descr"]);
         }
 
