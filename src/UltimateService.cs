@@ -1525,7 +1525,7 @@ namespace DaldeVan
             SendResult(new CResult(errorno, desc));
         }
 
-        private static string SqlText(string value)
+        internal static string SqlText(string value)
         {
             return value == null ? "" : value.Replace("'", "''");
         }

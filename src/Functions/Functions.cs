@@ -66,7 +66,7 @@ namespace DaldeVan.Functions
                         {
                             // A null CostLicenseNo concatenates to '', so it matches rows where
                             // CostLicenseNo is null or empty.
-                            DataRow[] rows = ds.Tables[1].Select("InvtID ='" + (iNIssueItem.InvtID ?? "").Replace("'", "''") + "' AND ISNULL(CostLicenseNo, '') = '" + (iNIssueItem.CostLicenseNo ?? "").Replace("'", "''") + "'");
+                            DataRow[] rows = ds.Tables[1].Select("InvtID ='" + UltimateService.SqlText(iNIssueItem.InvtID) + "' AND ISNULL(CostLicenseNo, '') = '" + UltimateService.SqlText(iNIssueItem.CostLicenseNo) + "'");
                             if (rows.Length > 0)
                                 iNIssueItem.ResultDescr = rows[0]["ResultDescr"].ToString();
                         }
@@ -189,7 +189,7 @@ namespace DaldeVan.Functions
                         {
                             // Items are matched on InvtID and ItemNo. Items with no matching row keep
                             // their values.
-                            DataRow[] rows = ds.Tables[1].Select("InvtID='" + (tt.InvtID ?? "").Replace("'", "''") + "' AND ItemNo = '" + tt.ItemNo.ToString() + "'");
+                            DataRow[] rows = ds.Tables[1].Select("InvtID='" + UltimateService.SqlText(tt.InvtID) + "' AND ItemNo = '" + tt.ItemNo.ToString() + "'");
                             if (rows.Length > 0)
                             {
                                 tt.TransferItemID = rows[0]["TransferItemID"].ToString();
