@@ -54,7 +54,7 @@ namespace DaldeVan
         public void Login(string token, string Name, string Password)
         {
             bool IsSuccess = false;
-            string yes = "";
+            string flowType = "";
             CGlobalsERP __globals = null;
             try
             {
@@ -84,11 +84,11 @@ namespace DaldeVan
                     else
                         throw new Exception("Тохиргооны мэдээлэл олдсонгүй.");
                 }
-                yes = getUserModule(__globals, __globals.LoggedSysuser.UserID);
+                flowType = getUserModule(__globals, __globals.LoggedSysuser.UserID);
 
                 SendData(new
                 {
-                    FlowType = yes,
+                    FlowType = flowType,
                     EmpCode = __globals.LoggedSysuser.EmpCode,
                     EmpFLName = __globals.LoggedSysuser.EmpFLName,
                     EmpFName = __globals.LoggedSysuser.EmpFName,
@@ -336,7 +336,7 @@ namespace DaldeVan
                         string pParams = xmlNode.ToString();
                         lRes = ExecuteStoredProc(__globals, "uspws_INSERT_DIssue_Service", "IN", pParams);
                     }
-                    SendResult1(lRes);
+                    SendSuccess(lRes);
                 }
                 else
                     SendError((int)ErrorCodes.LOGIN_ERROR, "Дахин нэвтэрнэ үү.");
@@ -540,15 +540,15 @@ namespace DaldeVan
                 }
 
                 List<product> tProd = new List<product>();
-                product test = new product();
+                product objProduct = new product();
                 foreach (DataRow itm in ds.Tables[1].Rows)
                 {
-                    test = new product();
-                    test.quantity = decimal.Parse(itm["Qty"].ToString());
-                    test.product_name = itm["Descr"].ToString();
-                    test.price = decimal.Parse(itm["ItemDueAmount"].ToString());
-                    test.tag = itm["InvtID"].ToString();
-                    tProd.Add(test);
+                    objProduct = new product();
+                    objProduct.quantity = decimal.Parse(itm["Qty"].ToString());
+                    objProduct.product_name = itm["Descr"].ToString();
+                    objProduct.price = decimal.Parse(itm["ItemDueAmount"].ToString());
+                    objProduct.tag = itm["InvtID"].ToString();
+                    tProd.Add(objProduct);
                 }
                 objfather.products = tProd;
 
@@ -1511,7 +1511,7 @@ namespace DaldeVan
             Context.Response.Flush();
         }
 
-        private void SendResult1(CResult result)
+        private void SendSuccess(CResult result)
         {
             byte[] buf = Encoding.UTF8.GetBytes("{\"retType\":0}");
             Context.Response.Clear();
@@ -1537,9 +1537,9 @@ namespace DaldeVan
 
         private string GenerateToken()
         {
-            byte[] time = Guid.NewGuid().ToByteArray();
+            byte[] guid = Guid.NewGuid().ToByteArray();
             StringBuilder sb = new StringBuilder();
-            for (int i = 0; i < time.Length; i++) sb.Append(time[i].ToString("x2"));
+            for (int i = 0; i < guid.Length; i++) sb.Append(guid[i].ToString("x2"));
             return sb.ToString();
         }
 
@@ -1635,12 +1635,12 @@ namespace DaldeVan
                 if (username.Trim() == "")
                     return null;
 
-                CResult rting = ExecuteQuery(_globals, "SM_187", "SM", "<NewDataSet><User><UserID>" + username + "</UserID></User></NewDataSet>");
-                if (rting.retType != (int)ErrorCodes.SUCCESS)
+                CResult lRes = ExecuteQuery(_globals, "SM_187", "SM", "<NewDataSet><User><UserID>" + username + "</UserID></User></NewDataSet>");
+                if (lRes.retType != (int)ErrorCodes.SUCCESS)
                     return null;
-                if (rting.retData == null)
+                if (lRes.retData == null)
                     return null;
-                ds = rting.retData as DataSet;
+                ds = lRes.retData as DataSet;
 
                 if (ds.Tables[0].Rows.Count > 0)
                     flowType = ds.Tables[0].Rows[0]["LogisticType"].ToString();
