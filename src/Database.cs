@@ -160,7 +160,7 @@ namespace DaldeVan
                 Database.CheckConnection();
 
                 cmd = new SqlCommand("SELECT * FROM ssQueries WHERE ID = @ID", connection);
-                cmd.Parameters.AddWithValue("@ID", pQueryID.ToString().Trim());
+                cmd.Parameters.AddWithValue("@ID", pQueryID.Trim());
                 da = new SqlDataAdapter(cmd);
                 da.Fill(dtQueries);
 
@@ -233,7 +233,7 @@ namespace DaldeVan
                 rys = new DataSet();
 
                 cmd = new SqlCommand("SELECT * FROM ssQueries WHERE ID = @ID", connection);
-                cmd.Parameters.AddWithValue("@ID", pQueryID.ToString().Trim());
+                cmd.Parameters.AddWithValue("@ID", pQueryID.Trim());
                 da = new SqlDataAdapter(cmd);
                 da.Fill(dtQueries);
 
@@ -306,15 +306,12 @@ namespace DaldeVan
         #region NonQueryText
         public static void NonQueryText(string pQueryText)
         {
-            DataSet rys = null;
             SqlCommand cmd = null;
-            SqlDataAdapter da = null;
 
             try
             {
                 Database.CheckConnection();
 
-                rys = new DataSet();
                 cmd = new SqlCommand(pQueryText, connection);
                 cmd.CommandType = CommandType.Text;
                 cmd.ExecuteNonQuery();
@@ -327,8 +324,6 @@ namespace DaldeVan
             }
             finally
             {
-                rys = null;
-                da = null;
                 cmd = null;
 
                 Database.DisConnect();

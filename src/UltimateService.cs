@@ -323,15 +323,7 @@ namespace DaldeVan
                             }
                         }
 
-                        DataRow dr = dtIssues.NewRow();
-
-                        CInIssue inIssues = new CInIssue();
-                        CInIssueItems inIssuesItems = new CInIssueItems();
-                        INIssueInfo tRObj1 = new INIssueInfo();
-                        tRObj1.Issue = tRObj.Issue;
-                        tRObj1.IssueItem = tRObj.IssueItem;
-
-                        string jsonString = Newtonsoft.Json.JsonConvert.SerializeObject(tRObj1);
+                        string jsonString = Newtonsoft.Json.JsonConvert.SerializeObject(tRObj);
                         XNode xmlNode = Newtonsoft.Json.JsonConvert.DeserializeXNode(jsonString, "NewDataSet");
                         string pParams = xmlNode.ToString();
                         lRes = ExecuteStoredProc(__globals, "uspws_INSERT_DIssue_Service", "IN", pParams);
@@ -521,7 +513,6 @@ namespace DaldeVan
                 tRes.retData = ds;
                 tRes.retType = (int)ErrorCodes.SUCCESS;
                 tRes.retDesc = "Амжилттай";
-                ds = tRes.retData as DataSet;
 
                 ds.Tables[0].TableName = "SalesInfo";
                 psSales objfather = new psSales();
@@ -540,7 +531,7 @@ namespace DaldeVan
                 }
 
                 List<product> tProd = new List<product>();
-                product objProduct = new product();
+                product objProduct;
                 foreach (DataRow itm in ds.Tables[1].Rows)
                 {
                     objProduct = new product();
@@ -818,7 +809,7 @@ namespace DaldeVan
                         poOrderItem.InvtID = ds.Tables[0].Rows[0]["InvtID"].ToString();
                         poOrderItem.UnitID = ds.Tables[0].Rows[0]["BaseUnitID"].ToString();
                         poOrderItem.BaseUnitID = ds.Tables[0].Rows[0]["BaseUnitID"].ToString();
-                        poOrderItem.QtyPerUnit = (decimal)int.Parse(ds.Tables[0].Rows[0]["QtyPerUnit"].ToString());
+                        poOrderItem.QtyPerUnit = int.Parse(ds.Tables[0].Rows[0]["QtyPerUnit"].ToString());
                         poOrderItem.OrgPriceUnitID = ds.Tables[0].Rows[0]["BaseUnitID"].ToString();
                         itm.BaseUnitID = ds.Tables[0].Rows[0]["BaseUnitID"].ToString();
                         if (ds.Tables[0].Rows[0]["retType"].ToString() != "0")
@@ -951,8 +942,7 @@ namespace DaldeVan
             }
             else
             {
-                string receiptNo = "";
-                receiptNo = (result.retData as DataSet).Tables[0].Rows[0]["ReceiptNo"].ToString();
+                string receiptNo = (result.retData as DataSet).Tables[0].Rows[0]["ReceiptNo"].ToString();
                 order.OrderHeader.ReceiptNo = receiptNo;
                 result.retDesc = receiptNo;
                 result.retData = order;
@@ -1036,8 +1026,7 @@ namespace DaldeVan
 
                         if (lRes.retType != (int)ErrorCodes.SUCCESS)
                         {
-                            DataSet retData = new DataSet();
-                            retData = lRes.retData as DataSet;
+                            DataSet retData = lRes.retData as DataSet;
                             if (retData.Tables.Count > 1)
                             {
                                 foreach (INIssueItem itm in tRObj.IssueItem)
@@ -1141,8 +1130,7 @@ namespace DaldeVan
                             SendResult(lRet);
                             return;
                         }
-                        DataSet dsData = new DataSet();
-                        dsData = lRet.retData as DataSet;
+                        DataSet dsData = lRet.retData as DataSet;
                         List<sales> lsSales = new List<sales>();
                         sales objSale;
                         List<salesitem> lsSalesItem;
@@ -1260,8 +1248,7 @@ namespace DaldeVan
                             SendResult(lRet);
                             return;
                         }
-                        DataSet dsData = new DataSet();
-                        dsData = lRet.retData as DataSet;
+                        DataSet dsData = lRet.retData as DataSet;
 
                         List<Inventory> lsInventory = new List<Inventory>();
                         if (dsData.Tables[0].Rows.Count > 0)

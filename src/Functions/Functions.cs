@@ -56,9 +56,7 @@ namespace DaldeVan.Functions
 
                 if (response.retType != 0)
                 {
-                    DataSet ds = new DataSet();
-
-                    ds = response.retData as DataSet;
+                    DataSet ds = response.retData as DataSet;
 
                     if (ds.Tables.Count > 1 && ds.Tables[1].Rows.Count > 0)
                     {
