@@ -54,7 +54,7 @@ namespace DaldeVan.Functions
 
                 response = SystemManage.Execute("Infinity.Shared.S.Txns", "CMainTxn", "DoTxn_IN_004", inIssueEntity, inIssueItemsEntity);
 
-                if (response.retType != 0)
+                if (response.retType != (int)ErrorCodes.SUCCESS)
                 {
                     DataSet ds = response.retData as DataSet;
 
@@ -70,7 +70,7 @@ namespace DaldeVan.Functions
                         }
                     }
                     response.retData = iNIssueInfo;
-                    saveCashIssueResult(tRequest, "Issue", response);
+                    saveIssueResponse(tRequest, "Issue", response);
                     // This is set only after caching, so a repeat from this tablet finds the
                     // cached entry.
                     UltimateService.mTabletNo = pTabletNo;
@@ -83,7 +83,7 @@ namespace DaldeVan.Functions
                     if (ds.Tables.Count > 0)
                         iNIssueInfo.Issue.IssueNo = ds.Tables[0].Rows[0]["IssueNo"].ToString();
                     response.retData = iNIssueInfo;
-                    saveCashIssueResult(tRequest, "Issue", response);
+                    saveIssueResponse(tRequest, "Issue", response);
                     UltimateService.mTabletNo = pTabletNo;
                 }
             }
@@ -96,14 +96,14 @@ namespace DaldeVan.Functions
         }
 
         /// <summary>
-        /// The key is tabletNo + txnType, so "T7" plus "Tran" gives "T7Tran". Any existing entry
+        /// The key is requestKey (the TabletNo and the request's JSON) + txnType. Any existing entry
         /// under that key is removed first, so Cache.Add stores the new one. The 30 seconds are
         /// sliding and reset on each read.
         /// </summary>
-        private static void saveCashIssueResult(String tabletNo, String txnType, Object response)
+        private static void saveIssueResponse(String requestKey, String txnType, Object response)
         {
-            System.Web.HttpRuntime.Cache.Remove(tabletNo + txnType);
-            System.Web.HttpRuntime.Cache.Add(tabletNo + txnType
+            System.Web.HttpRuntime.Cache.Remove(requestKey + txnType);
+            System.Web.HttpRuntime.Cache.Add(requestKey + txnType
                 , response
                 , null
                 , System.Web.Caching.Cache.NoAbsoluteExpiration
@@ -124,11 +124,11 @@ namespace DaldeVan.Functions
         /// <summary>
         /// Returns false when nothing is cached or the lookup throws.
         /// </summary>
-        public static bool getIssueResponse(String tabletNo, String txnType, out CResult result)
+        public static bool getIssueResponse(String requestKey, String txnType, out CResult result)
         {
             try
             {
-                result = System.Web.HttpRuntime.Cache[tabletNo + txnType] as CResult;
+                result = System.Web.HttpRuntime.Cache[requestKey + txnType] as CResult;
                 return result != null;
             }
             catch (Exception)
@@ -176,7 +176,7 @@ namespace DaldeVan.Functions
                 response = SystemManage.Execute("Infinity.Shared.S.Txns", "CMainTxn", "DoTxn_IN_002", pInTransfer, pInTransferItems);
 
 
-                if (response.retType != 0)
+                if (response.retType != (int)ErrorCodes.SUCCESS)
                 {
                     DataSet ds = response.retData as DataSet;
 
@@ -198,7 +198,7 @@ namespace DaldeVan.Functions
 
 
                     response.retData = tranInfo;
-                    saveCashIssueResult(tRequest, "Tran", response);
+                    saveIssueResponse(tRequest, "Tran", response);
                     UltimateService.mTabletNoTransfer = pTabletNo;
 
                 }
@@ -216,7 +216,7 @@ namespace DaldeVan.Functions
                     // The transfer number is also returned in retDesc.
                     response.retDesc = ds.Tables[0].Rows[0]["TransferNo"].ToString();
                     response.retData = tranInfo;
-                    saveCashIssueResult(tRequest, "Tran", response);
+                    saveIssueResponse(tRequest, "Tran", response);
                     UltimateService.mTabletNoTransfer = pTabletNo;
                 }
             }
