@@ -49,6 +49,7 @@ namespace DaldeVan.Functions
             string tRequest = inIssueEntity.TabletNo + JsonConvert.SerializeObject(iNIssueInfo);
             // mTabletNo is static, so it holds the last tablet to post an issue across all
             // requests.
+            // A resend from that tablet gets its cached response from the lookup itself.
             if (UltimateService.mTabletNo != pTabletNo || !getIssueResponse(tRequest, "Issue", out response))
             {
 
@@ -86,11 +87,6 @@ namespace DaldeVan.Functions
                     saveIssueResponse(tRequest, "Issue", response);
                     UltimateService.mTabletNo = pTabletNo;
                 }
-            }
-            else
-            {
-                // The key is TabletNo, the request and "Issue"; it is cached when this is reached.
-                getIssueResponse(tRequest, "Issue", out response);
             }
             return response;
         }
@@ -219,10 +215,6 @@ namespace DaldeVan.Functions
                     saveIssueResponse(tRequest, "Tran", response);
                     UltimateService.mTabletNoTransfer = pTabletNo;
                 }
-            }
-            else
-            {
-                getIssueResponse(tRequest, "Tran", out response);
             }
             return response;
         }
